@@ -1,0 +1,9 @@
+using ShellFileDialogs;
+
+public class AvatarLoader
+{
+	public static Filter[] GetFileFilter()
+	{
+		return new Filter[] { new Filter("VRM avatar", "vrm") };
+	}
+}

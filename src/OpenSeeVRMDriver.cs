@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class OpenSeeVRMDriver : MonoBehaviour
+{
+	public bool useCanned;
+	public bool initializeLipSync;
+}
