@@ -236,7 +236,6 @@ namespace UnityEngine
 
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -267,7 +266,7 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
-		public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+		public Rect rect => new Rect { width = sizeDelta.x, height = sizeDelta.y };
 	}
 
 	/// <summary>
