@@ -40,6 +40,7 @@ public class AudioPlayer : MonoBehaviour {
     public void Stop()
     {
         playing = false;
+        StopAllCoroutines();
         openSeeVRMDriver.useCanned = false;
         openSeeVRMDriver.initializeLipSync = false;
         audioSource.Stop();

@@ -20,7 +20,7 @@ public class JawOpenClipTest : MonoBehaviour
     {
         // The jaw rotation is captured here and reapplied in LateUpdate, after the Animator, so
         // the sampled pose holds.
-        clip.SampleAnimation(gameObject, time / clip.frameRate);
+        clip.SampleAnimation(gameObject, time * clip.length);
         rot = jawBone.localRotation;
     }
 

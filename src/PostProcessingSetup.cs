@@ -312,9 +312,9 @@ public class PostProcessingSetup : VSeeFaceParameterSet, ISettingInit
 	public override void NotifyChange()
 	{
 		// SMAA and the effect applier also keep the stack on, so the layers stay active even with
-		// no profile effect enabled; depth of field is not part of this test.
+		// no profile effect enabled.
 		enabledPP = enabledSMAA || enabledBloom || enabledAmbientOcclusion || enabledLensDistortion || enabledChromaticAberration
-			|| enabledColorGrading || enabledGrain || enabledDot || effectApplier;
+			|| enabledColorGrading || enabledGrain || enabledDot || enabledDoF || effectApplier;
 		volume.enabled = enabledPP;
 
 		foreach (PostProcessLayer layer in layers)

@@ -147,6 +147,7 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float frameRate = 60;
+		public float length => keys.Values.Select(c => c.Keys[^1]).DefaultIfEmpty().Max();
 		readonly Dictionary<string, SortedList<float, Quaternion>> keys = new Dictionary<string, SortedList<float, Quaternion>>();
 
 		// The host's way to key a bone's local rotation (not Unity's, whose clips are assets).

@@ -34,14 +34,16 @@ public class EffectsTests : SceneTest
 		Setup.ambientOcclusionQuality = 0;
 		Setup.dofMaxBlurSize = 1;
 		Setup.NotifyChange();
-		Assert.False(Volume.enabled);
-		Assert.False(Layer.enabled);
+		Assert.True(Volume.enabled && Layer.enabled);
 		Assert.Equal(PostProcessLayer.Antialiasing.None, Layer.antialiasingMode);
 		Assert.Equal(1, Get<AlphaDilateCommandBuffer>("Camera").material.GetInt("_RescuePixels"));
 		Assert.Equal(new Color(0.57f, 0.33f, 0.33f) * 3, Setup.profile.GetSetting<Bloom>().color.value);
 		Assert.Equal(AmbientOcclusionQuality.Lowest, Setup.profile.GetSetting<AmbientOcclusion>().quality.value);
 		Assert.Equal(KernelSize.Medium, Setup.profile.GetSetting<DepthOfField>().kernelSize.value);
 		Assert.True(Setup.profile.GetSetting<DepthOfField>().active);
+		Setup.enabledDoF = false;
+		Setup.NotifyChange();
+		Assert.False(Volume.enabled || Layer.enabled);
 		Setup.enabledDot = true;
 		Setup.NotifyChange();
 		Assert.True(Volume.enabled && Layer.enabled);

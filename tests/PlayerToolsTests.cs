@@ -46,15 +46,15 @@ public class PlayerToolsTests : SceneTest
 	}
 
 	[Fact]
-	public void TheJawHoldsTheClipAtTimeOverFrameRate()
+	public void TheJawHoldsTheClipAtTheNormalizedTime()
 	{
 		Start();
 		JawOpenClipTest test = Get<JawOpenClipTest>("JawRig");
 		test.clip.frameRate = 2;
 		test.time = 0.5f;
 		Frames(1);
-		// A quarter of the way to 20 degrees about x.
-		Assert.Equal(MathF.Sin(2.5f * MathF.PI / 180), Program.objects["Jaw"].transform.localRotation.x, 3);
+		// Half way to 20 degrees about x, whatever the frame rate.
+		Assert.Equal(MathF.Sin(5f * MathF.PI / 180), Program.objects["Jaw"].transform.localRotation.x, 3);
 	}
 
 	[Fact]
