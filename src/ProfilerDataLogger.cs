@@ -7,7 +7,7 @@ using UnityEngine.Profiling;
 /// </summary>
 public class ProfilerDataLogger : MonoBehaviour
 {
-	private int frameCount = 0;
+	private int logNumber = 0;
 
 	void Update()
 	{
@@ -16,14 +16,14 @@ public class ProfilerDataLogger : MonoBehaviour
 			// Pressing again cuts the current capture short and starts a new log under the next
 			// number.
 			StopAllCoroutines();
-			frameCount += 1;
+			logNumber += 1;
 			StartCoroutine(DataLogger());
 		}
 	}
 
 	private IEnumerator DataLogger()
 	{
-		Profiler.logFile = Application.persistentDataPath + "/profilerData" + frameCount + ".log";
+		Profiler.logFile = Application.persistentDataPath + "/profilerData" + logNumber + ".log";
 		Profiler.enableBinaryLog = true;
 		Profiler.enabled = true;
 		for (int i = 0; i < 5 * 60; i++)
@@ -36,7 +36,7 @@ public class ProfilerDataLogger : MonoBehaviour
 			}
 		}
 		// Bumped again so the next capture never reuses this file name.
-		frameCount += 1;
+		logNumber += 1;
 		Profiler.enableBinaryLog = false;
 		Profiler.enabled = false;
 	}
