@@ -80,14 +80,14 @@ public class AvatarList : MonoBehaviour
     public void OpenAvatar()
     {
         // The dialog opens in the saved avatar folder if it still exists, otherwise in Documents.
-        string str = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
-        string path = VSFConfig.GetConfig("AvatarDirectory", str);
+        string folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments);
+        string path = VSFConfig.GetConfig("AvatarDirectory", folder);
         if (Directory.Exists(path))
         {
-            str = path;
+            folder = path;
         }
         string filename = FileOpenDialog.ShowSingleSelectDialog(System.IntPtr.Zero,
-            "Load VRM avatar", str, null, filters, 0);
+            "Load VRM avatar", folder, null, filters, 0);
         // A cancelled dialog gives null or empty, and nothing is added.
         if (filename != null && filename != "")
         {
