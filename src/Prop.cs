@@ -161,10 +161,10 @@ public class Prop : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHand
 		debugVertex = ballTipAdjusted;
 
 		// Project to propImage line
-		var vector = mainCamera.ScreenPointToRay(propImage.transform.position);
+		var imageRay = mainCamera.ScreenPointToRay(propImage.transform.position);
 		// Keeps the prop on the ray through the drag image's screen position while taking its
 		// depth from the hit point.
-		transform.position = Vector3.Project(ballTipAdjusted-vector.origin, vector.direction) + vector.origin;
+		transform.position = Vector3.Project(ballTipAdjusted-imageRay.origin, imageRay.direction) + imageRay.origin;
 		// Rotate to ray origin (paste was clicked)
 		transform.rotation = Quaternion.LookRotation(
 			mouseRay.direction*(-1),
@@ -177,13 +177,13 @@ public class Prop : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHand
 		Ray ray;
 		float angle;
 		ray = mainCamera.ScreenPointToRay(propImage.RightPoint());
-		angle = Vector3.Angle(vector.direction, ray.direction);
+		angle = Vector3.Angle(imageRay.direction, ray.direction);
 		// Full width equals 2 x distance x tan of the half angle; at 2 m with a 10 degree half
 		// angle about 0.71. The sign keeps a mirrored image mirrored.
 		spriteScale.x = dist * Mathf.Tan(angle * Mathf.Deg2Rad) * 2 *
 			Mathf.Sign(propImage.transform.localScale.x);
 		ray = mainCamera.ScreenPointToRay(propImage.TopPoint());
-		angle = Vector3.Angle(vector.direction, ray.direction);
+		angle = Vector3.Angle(imageRay.direction, ray.direction);
 		spriteScale.y = dist * Mathf.Tan(angle * Mathf.Deg2Rad) * 2 *
 			Mathf.Sign(propImage.transform.localScale.y);
 		
