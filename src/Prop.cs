@@ -68,7 +68,7 @@ public class Prop : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDragHand
 		}
 		spriteMaterial.SetTexture("_MainTex", spriteTexture);
 		// Width over height sets the x scale; a 200x100 image gives (2, 1, 1).
-		var spriteAspect = (float)spriteTexture.width / (float)spriteTexture.height;
+		var spriteAspect = (float)spriteTexture.width / spriteTexture.height;
 		spriteScale = new Vector3(spriteAspect, 1.0f, 1.0f);
 		sprite.localScale = spriteScale;
 
