@@ -163,7 +163,7 @@ public static class Program
 		jawRig.AddComponent<Animator>();
 		Make("Jaw", jawRig.transform);
 		JawOpenClipTest jawTest = jawRig.AddComponent<JawOpenClipTest>();
-		jawTest.clip = new AnimationClip { name = "JawOpen", frameRate = 1 };
+		jawTest.clip = new AnimationClip { name = "JawOpen" };
 		jawTest.clip.SetRotationKey("Jaw", 0, Quaternion.identity);
 		jawTest.clip.SetRotationKey("Jaw", 1, Quaternion.Euler(20, 0, 0));
 

@@ -146,7 +146,6 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		public float frameRate = 60;
 		public float length => keys.Values.Select(c => c.Keys[^1]).DefaultIfEmpty().Max();
 		readonly Dictionary<string, SortedList<float, Quaternion>> keys = new Dictionary<string, SortedList<float, Quaternion>>();
 

@@ -50,10 +50,11 @@ public class PlayerToolsTests : SceneTest
 	{
 		Start();
 		JawOpenClipTest test = Get<JawOpenClipTest>("JawRig");
-		test.clip.frameRate = 2;
+		test.clip.SetRotationKey("Jaw", 1, Quaternion.Euler(10, 0, 0));
+		test.clip.SetRotationKey("Jaw", 2, Quaternion.Euler(20, 0, 0));
 		test.time = 0.5f;
 		Frames(1);
-		// Half way to 20 degrees about x, whatever the frame rate.
+		// Half way through the 2-second clip to 20 degrees about x.
 		Assert.Equal(MathF.Sin(5f * MathF.PI / 180), Program.objects["Jaw"].transform.localRotation.x, 3);
 	}
 
